@@ -20,16 +20,11 @@ namespace UnityEngine
 		public string name;
 	}
 
-	// A blank placeholder: a size and a name, no pixels.
+	// A blank placeholder: it keeps a name and no pixels.
 	public class Texture2D : Texture
 	{
-		public int width;
-		public int height;
-
 		public Texture2D(int width, int height)
 		{
-			this.width = width;
-			this.height = height;
 		}
 	}
 
