@@ -20,10 +20,10 @@ public class GameHost
 		book.DEBUG_SHOW_RECIPES = showRecipes;
 		book.dishes = Textures("dish", 7);
 		book.components = Textures("ingredient", 5);
-		book.redX = Textures("redX", 1)[0];
-		book.bartex = Textures("bar", 1)[0];
-		book.bgTex = Textures("bg", 1)[0];
-		book.titlecard = Textures("titlecard", 1)[0];
+		book.redX = Blank("redX");
+		book.bartex = Blank("bar");
+		book.bgTex = Blank("bg");
+		book.titlecard = Blank("titlecard");
 		book.ticketStyle = new GUIStyle();
 		book.noStyle = new GUIStyle();
 		book.moneyStyle = new GUIStyle();
@@ -32,11 +32,16 @@ public class GameHost
 		Show(null);
 	}
 
+	static Texture2D Blank(string name)
+	{
+		return new Texture2D(64, 64) { name = name };
+	}
+
 	static Texture2D[] Textures(string name, int count)
 	{
 		Texture2D[] textures = new Texture2D[count];
 		for (int i = 0; i < count; i++)
-			textures[i] = new Texture2D(64, 64) { name = count == 1 ? name : name + i };
+			textures[i] = Blank(name + i);
 		return textures;
 	}
 
@@ -62,10 +67,16 @@ public class GameHost
 		}
 	}
 
+	// The screen's buttons, in the order they are numbered.
+	public List<GUI.Draw> Buttons()
+	{
+		return drawn.FindAll(draw => draw.kind == "button");
+	}
+
 	// Clicks the centre of the screen's button of that number, counted from 1; false when there is none.
 	public bool Click(int number)
 	{
-		List<GUI.Draw> buttons = drawn.FindAll(draw => draw.kind == "button");
+		List<GUI.Draw> buttons = Buttons();
 		if (number < 1 || number > buttons.Count)
 			return false;
 		Rect rect = buttons[number - 1].rect;

@@ -10,13 +10,12 @@ public class GameTests
 
 	static void Press(GameHost host, string content)
 	{
-		List<GUI.Draw> buttons = host.drawn.FindAll(draw => draw.kind == "button");
-		Assert.True(host.Click(buttons.FindIndex(draw => draw.content.Contains(content)) + 1), "no button " + content);
+		Assert.True(host.Click(host.Buttons().FindIndex(draw => draw.content.Contains(content)) + 1), "no button " + content);
 	}
 
 	static void Bubble(GameHost host)
 	{
-		Assert.True(host.Click(host.drawn.FindAll(draw => draw.kind == "button").Count));
+		Assert.True(host.Click(host.Buttons().Count));
 	}
 
 	static bool Shows(GameHost host, string kind, string content)
@@ -42,6 +41,12 @@ public class GameTests
 	{
 		GUI.Draw label = host.drawn.Find(draw => draw.content.StartsWith("\"Customer Satisfaction:"));
 		return int.Parse(label.content.Trim('"').Substring("Customer Satisfaction:".Length));
+	}
+
+	// The level and what SetStage sets for it: difficulty, complexity and income target.
+	static (int, int, int, int) Stage(CookBook book)
+	{
+		return (book.gamelevel, book.difficulty, book.complexity, book.money_to_next);
 	}
 
 	static GameHost Gameplay()
@@ -108,7 +113,7 @@ public class GameTests
 
 	static void RestockAll(GameHost host)
 	{
-		for (int bins = host.drawn.FindAll(draw => draw.content == "\"RESTOCK!\"").Count; bins > 0; bins--)
+		for (int bins = host.Buttons().FindAll(draw => draw.content == "\"RESTOCK!\"").Count; bins > 0; bins--)
 			Press(host, "RESTOCK!");
 		host.Wait(5.0f);
 	}
@@ -152,7 +157,7 @@ public class GameTests
 					Assert.Equal(step == 4 || book.CBInfo[i][j] != -1, book.CBReveal[i][j]);
 		}
 		Assert.Equal("gameplay", book.gamestate);
-		Assert.Equal((0, 3, 2, 200), (book.gamelevel, book.difficulty, book.complexity, book.money_to_next));
+		Assert.Equal((0, 3, 2, 200), Stage(book));
 
 		host = new GameHost(false);
 		book = host.book;
@@ -171,7 +176,7 @@ public class GameTests
 	{
 		GameHost host = Gameplay();
 		Assert.Equal("gameplay", host.book.gamestate);
-		Assert.Equal((0, 3, 2, 200), (host.book.gamelevel, host.book.difficulty, host.book.complexity, host.book.money_to_next));
+		Assert.Equal((0, 3, 2, 200), Stage(host.book));
 	}
 
 	[Fact]
@@ -262,7 +267,7 @@ public class GameTests
 		Assert.Equal("nextlevel", host.book.gamestate);
 		Press(host, "Good work!");
 		Assert.Equal("gameplay", host.book.gamestate);
-		Assert.Equal((1, 4, 3, 300), (host.book.gamelevel, host.book.difficulty, host.book.complexity, host.book.money_to_next));
+		Assert.Equal((1, 4, 3, 300), Stage(host.book));
 	}
 
 	[Fact]
