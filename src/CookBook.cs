@@ -138,7 +138,7 @@ public class CookBook : MonoBehaviour {
 			{
 				// The order allowance is difficulty*3 seconds, which must match the divisor used
 				// to position tickets in OnGUI.
-				orders.Add (new GameOrder((difficulty), (float)difficulty*3.0f));
+				orders.Add (new GameOrder(difficulty, difficulty*3.0f));
 				cooldown_order = Random.Range(diff_OrderCDMin,diff_OrderCDMax);
 			}
 		}
@@ -273,7 +273,7 @@ public class CookBook : MonoBehaviour {
 				GUI.DrawTexture(new Rect(475, 150, 200, 25), bartex);
 				GUI.color = new Color(0.2f, 1.0f, 0.5f);
 				GUI.Label(new Rect(475, 125, 200, 50), "Earned: $" + money, moneyStyle);
-				GUI.DrawTexture(new Rect (475, 150, (int)(200.0f * (float)((float)money/(float)money_to_next)), 25), bartex);
+				GUI.DrawTexture(new Rect (475, 150, (int)(200.0f * ((float)money/money_to_next)), 25), bartex);
 				GUI.color = Color.white;
 				
 			}
@@ -291,7 +291,7 @@ public class CookBook : MonoBehaviour {
 				GUI.Label(new Rect(475, 175, 200, 50), "Customer Satisfaction:", moneyStyle);
 				// At step 8, satisfaction and diff_FireThreshold were just set to 0 and -5, so the
 				// bar starts a third full.
-				GUI.DrawTexture(new Rect (475, 200, (int)(200.0f * (float)((float)(satisfaction-diff_FireThreshold)/(float)(10-diff_FireThreshold))), 25), bartex);
+				GUI.DrawTexture(new Rect (475, 200, (int)(200.0f * ((float)(satisfaction-diff_FireThreshold)/(10-diff_FireThreshold))), 25), bartex);
 				GUI.color = Color.white;
 				
 			}
@@ -415,7 +415,7 @@ public class CookBook : MonoBehaviour {
 			GUI.DrawTexture(new Rect(475, 150, 200, 25), bartex);
 			GUI.color = new Color(0.2f, 1.0f, 0.5f);
 			GUI.Label(new Rect(475, 125, 200, 50), "Income: $" + money, moneyStyle);
-			GUI.DrawTexture(new Rect (475, 150, (int)(200.0f * (float)((float)money/(float)money_to_next)), 25), bartex);
+			GUI.DrawTexture(new Rect (475, 150, (int)(200.0f * ((float)money/money_to_next)), 25), bartex);
 			GUI.color = Color.white;
 
 			GUI.Label(new Rect(475, 175, 200, 50), "Customer Satisfaction:" + satisfaction, moneyStyle);
@@ -430,7 +430,7 @@ public class CookBook : MonoBehaviour {
 			// The bar maps the range from diff_FireThreshold to 10 onto 200px. At the threshold -5
 			// and satisfaction 0, width is 200*5/15 ≈ 66. Negative satisfaction below the
 			// threshold would produce a negative width.
-			GUI.DrawTexture(new Rect (475, 200, (int)(200.0f * (float)((float)(satisfaction-diff_FireThreshold)/(float)(10-diff_FireThreshold))), 25), bartex);
+			GUI.DrawTexture(new Rect (475, 200, (int)(200.0f * ((float)(satisfaction-diff_FireThreshold)/(10-diff_FireThreshold))), 25), bartex);
 			GUI.color = Color.white;
 
 			if (dish != -1)
@@ -521,7 +521,7 @@ public class CookBook : MonoBehaviour {
 				// The ticket x position scales with remaining time over the full allowance of
 				// difficulty*3 seconds. A fresh ticket sits at x=800 and slides to x=-100 as it
 				// expires. Tutorial tickets last 10000s, but this loop only runs during gameplay.
-				if (GUI.Button(new Rect(-100 + (900 * (float)(orders[i].timeleft/((float)difficulty * 3.0f))), -5, 69, 100), dishes[orders[i].requirement], ticketStyle))
+				if (GUI.Button(new Rect(-100 + (900 * (orders[i].timeleft/(difficulty * 3.0f))), -5, 69, 100), dishes[orders[i].requirement], ticketStyle))
 				{
 					if (dish == orders[i].requirement)
 					{
@@ -531,8 +531,8 @@ public class CookBook : MonoBehaviour {
 						// 0.3*difficulty*complexity seconds. For difficulty 5 and complexity 3,
 						// that threshold is 4.5s out of 15s, and the tip is 20% of the order
 						// value.
-						if (orders[i].timeleft > 0.30f * (float)difficulty * (float)complexity)
-							tipbonus += (int)((float)orders[i].value * 0.2f);
+						if (orders[i].timeleft > 0.30f * difficulty * complexity)
+							tipbonus += (int)(orders[i].value * 0.2f);
 						// Flavor counts every mix since the last reset, including mixes before an
 						// explosion in tutorial play. Four mixes add 1 satisfaction, and the total
 						// is capped at 10, which is also the full end of the bar.
@@ -553,7 +553,7 @@ public class CookBook : MonoBehaviour {
 					else
 					{
 						// Integer division floors the penalty, so an order worth 10 costs 5.
-						money -= (int)(orders[i].value/2);
+						money -= orders[i].value/2;
 						orders.RemoveAt(i);
 						i--;
 						satisfaction -= 2;
@@ -616,7 +616,7 @@ public class CookBook : MonoBehaviour {
 				CBReveal[i][j] = DEBUG_SHOW_RECIPES;
 			}
 		}
-		for (int i = 0; i < Mathf.CeilToInt((float)options/2.0f); i++)
+		for (int i = 0; i < Mathf.CeilToInt(options/2.0f); i++)
 		{
 			for (int k = 1; k < outcomes; k++) //ensure each outcome is possible
 			{
