@@ -620,25 +620,25 @@ public class CookBook : MonoBehaviour {
 		{
 			for (int k = 1; k < outcomes; k++) //ensure each outcome is possible
 			{
-				bool p = false;
-				while (!p)
+				bool placed = false;
+				while (!placed)
 				{
-					p = false;
+					placed = false;
 					// Random.Range with ints excludes the upper bound, so j falls in 1..outcomes-1
 					// and row 0 is never chosen here. Row 0 is filled separately below.
 					int j = Random.Range(1, outcomes);
 					int l = Random.Range(0, options);
 					// Each pass of the outer loop places every target dish 1..outcomes-1 once
-					// more, so the number of source rows is ceil(options/2). With 3 dishes and 2
+					// more, so each one is placed ceil(options/2) times. With 3 dishes and 2
 					// ingredients, that is one pass and 2 assignments. The random search only ends
 					// once it finds a free cell in rows 1..outcomes-1 whose row differs from k.
 					if (CBInfo[j][l] == -1 && j != k) //We're assigning "from this to another this". If CBInfo[j][l] == k, then from j you can get k. Also, no self-morphing
 					{
 						CBInfo[j][l] = k;
-						p = true;
+						placed = true;
 					}
 					else
-						p = false;
+						placed = false;
 				}
 			}
 		}
